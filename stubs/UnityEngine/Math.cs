@@ -181,11 +181,6 @@ namespace UnityEngine
 
             return new Vector3(rotated.x, rotated.y, rotated.z);
         }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
-        }
     }
 
     public struct Color

@@ -69,11 +69,6 @@ namespace UnityEngine
         {
             return base.GetHashCode();
         }
-
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
     }
 
     public sealed class GameObject : Object
