@@ -299,11 +299,6 @@ namespace UnityEngine
             return (int)GetFloat(name);
         }
 
-        public void SetVector(string name, Vector4 value)
-        {
-            values[name] = value;
-        }
-
         public Vector4 GetVector(string name)
         {
             return Get(name, new Vector4(0f, 0f, 0f, 0f));
