@@ -1,5 +1,5 @@
 /*
- * Cuts fall damage for any player wearing the active set by scaling the hit before
+ * Cuts the local player's fall damage while the set is active by scaling the hit before
  * Character.Damage processes it. The percentage is bound lazily into the armour settings file.
  * Initialize waits for FrostfireConfig.Config and is retried from every local-player Update and
  * from the damage prefix, so the entry exists before the first reduced hit.
