@@ -138,13 +138,10 @@ namespace WarriorGloryPlus
                 "Enabled",
                 true);
 
-            // The cast picks the ConfigDescription overload of Bind; a bare null would also match
-            // the overload that takes a string description.
             AbilityName = Config.Bind(
                 "06 - Active Ability",
                 "Name",
-                "Frostfire Storm",
-                (ConfigDescription)null);
+                "Frostfire Storm");
 
             AbilityCooldown = Config.Bind(
                 "06 - Active Ability",

@@ -61,64 +61,55 @@ namespace WarriorGloryPlus
             Enabled = cfg.Bind(
                 "01 - General",
                 "Enabled",
-                true,
-                (ConfigDescription)null
+                true
             );
 
             Slash = cfg.Bind(
                 "02 - Damage",
                 "Slash",
-                270f,
-                (ConfigDescription)null
+                270f
             );
 
             Pierce = cfg.Bind(
                 "02 - Damage",
                 "Pierce",
-                50f,
-                (ConfigDescription)null
+                50f
             );
 
             Blunt = cfg.Bind(
                 "02 - Damage",
                 "Blunt",
-                35f,
-                (ConfigDescription)null
+                35f
             );
 
             Fire = cfg.Bind(
                 "02 - Damage",
                 "Fire",
-                100f,
-                (ConfigDescription)null
+                100f
             );
 
             Frost = cfg.Bind(
                 "02 - Damage",
                 "Frost",
-                100f,
-                (ConfigDescription)null
+                100f
             );
 
             Lightning = cfg.Bind(
                 "02 - Damage",
                 "Lightning",
-                50f,
-                (ConfigDescription)null
+                50f
             );
 
             Poison = cfg.Bind(
                 "02 - Damage",
                 "Poison",
-                0f,
-                (ConfigDescription)null
+                0f
             );
 
             Spirit = cfg.Bind(
                 "02 - Damage",
                 "Spirit",
-                50f,
-                (ConfigDescription)null
+                50f
             );
 
             cfg.Save();
