@@ -9,8 +9,6 @@ using System;
 
 using UnityEngine;
 
-using WarriorGloryPlus;
-
 namespace WarriorGloryPlus
 {
     public static class FrostfireResistances
