@@ -542,12 +542,12 @@ namespace WarriorGloryPlus
             for (int y = 0; y < height; y++)
             {
                 float v =
-                    (float)y / (float)(height - 1);
+                    (float)y / (height - 1);
 
                 for (int x = 0; x < width; x++)
                 {
                     float u =
-                        (float)x / (float)(width - 1);
+                        (float)x / (width - 1);
 
                     // The center sways by sin(8v)·0.07·v, straight at the bottom and swinging more
                     // toward the top.
