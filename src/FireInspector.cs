@@ -181,36 +181,24 @@ namespace WarriorGloryPlus
                 shape.radius
             );
 
-            ParticleSystem.EmissionModule emission =
-                ps.emission;
-
             Debug.Log(
                 "Emission: " +
-                emission.rateOverTime.constantMax
+                ps.emission.rateOverTime.constantMax
             );
-
-            ParticleSystem.NoiseModule noise =
-                ps.noise;
 
             Debug.Log(
                 "Noise: " +
-                noise.enabled
+                ps.noise.enabled
             );
-
-            ParticleSystem.TrailModule trails =
-                ps.trails;
 
             Debug.Log(
                 "Trails: " +
-                trails.enabled
+                ps.trails.enabled
             );
-
-            ParticleSystem.CustomDataModule customData =
-                ps.customData;
 
             Debug.Log(
                 "CustomData: " +
-                customData.enabled
+                ps.customData.enabled
             );
 
             ParticleSystem.TextureSheetAnimationModule tex =
