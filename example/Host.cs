@@ -85,7 +85,7 @@ namespace WarriorGloryPlus.Example
             Player player = new GameObject("Player").AddComponent<Player>();
             player.m_body = player.gameObject.AddComponent<Rigidbody>();
             player.GetSkills().SetSkillLevel(Skills.SkillType.Blocking, 30f);
-            player.GetSkills().SetSkillLevel((Skills.SkillType)343745447, 25f);
+            player.GetSkills().SetSkillLevel((Skills.SkillType)FrostfireSkills.ScytheID, 25f);
             Player.m_localPlayer = player;
 
             Transform hips = Node(Node(Node(player.transform, "Visual"), "Armature"), "Hips", 0f, 1f, 0f);

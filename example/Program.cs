@@ -115,7 +115,7 @@ namespace WarriorGloryPlus.Example
 
             Console.WriteLine("-- skills (job 10)");
             Skills skills = player.GetSkills();
-            foreach (Skills.SkillType skill in new[] { (Skills.SkillType)343745447, Skills.SkillType.Blocking, Skills.SkillType.Jump, Skills.SkillType.Swords })
+            foreach (Skills.SkillType skill in new[] { (Skills.SkillType)FrostfireSkills.ScytheID, Skills.SkillType.Blocking, Skills.SkillType.Jump, Skills.SkillType.Swords })
             {
                 skills.SetSkillLevel(skill, 50f);
                 Console.WriteLine(skill + " at 50: " + skills.GetSkillLevel(skill));
