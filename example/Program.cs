@@ -1,6 +1,6 @@
 /*
  * The start: loads the plug-in into the stand-in host, makes the local player wearing the set and
- * holding the scythe, runs its frames and prints what each of the plug-in's jobs did, then takes
+ * holding the scythe, runs its frames and prints what each of the plug-in's parts did, then takes
  * the set off and puts it back on.
  * Usage: dotnet run --project example -- [settings-folder] [quality]
  */
@@ -51,7 +51,7 @@ namespace WarriorGloryPlus.Example
 
         private static void PrintGameplay(Player player, ItemDrop.ItemData scythe)
         {
-            Console.WriteLine("-- armour (job 4)");
+            Console.WriteLine("-- armour");
             foreach (ItemDrop.ItemData item in new[] { player.m_helmetItem, player.m_chestItem, player.m_legItem, player.m_shoulderItem, Host.Item("ArmorIronChest", 4, 28f, 2f) })
             {
                 Console.WriteLine(item.m_dropPrefab.name + " quality " + item.m_quality +
@@ -59,7 +59,7 @@ namespace WarriorGloryPlus.Example
                     ", GetArmor(" + item.m_quality + ", 0) = " + item.GetArmor(item.m_quality, 0f));
             }
 
-            Console.WriteLine("-- set bonuses (job 5)");
+            Console.WriteLine("-- set bonuses");
             player.GetTotalFoodValue(out float hp, out float stamina, out float eitr);
             Console.WriteLine("food totals: health " + hp + ", stamina " + stamina + ", eitr " + eitr +
                 " (base " + player.m_baseHP + ", " + player.m_baseStamina + ")");
@@ -78,7 +78,7 @@ namespace WarriorGloryPlus.Example
             Host.Frame(player, 1f);
             Console.WriteLine("health 50 after two seconds: " + player.m_health);
 
-            Console.WriteLine("-- resistances (job 6) and fall damage (job 7)");
+            Console.WriteLine("-- resistances and fall damage");
             HitData.DamageTypes all = new HitData.DamageTypes
             {
                 m_damage = 10f, m_slash = 20f, m_pierce = 20f, m_blunt = 20f, m_fire = 20f,
@@ -88,7 +88,7 @@ namespace WarriorGloryPlus.Example
             Hit(player, HitData.HitType.Fall, new HitData.DamageTypes { m_damage = 40f });
             Hit(player, HitData.HitType.Drowning, new HitData.DamageTypes { m_damage = 40f });
 
-            Console.WriteLine("-- immunities (job 8)");
+            Console.WriteLine("-- immunities");
             string[] effects = { "Cold", "Freezing", "Wet", "Frost", "Rested" };
             foreach (string effect in effects)
                 player.GetSEMan().AddStatusEffect(effect);
@@ -96,7 +96,7 @@ namespace WarriorGloryPlus.Example
             Host.Frame(player, 0.2f);
             Console.WriteLine("after: " + Effects(player, effects));
 
-            Console.WriteLine("-- jump (job 9)");
+            Console.WriteLine("-- jump");
             player.m_body.linearVelocity = Vector3.zero;
             player.Jump();
             Console.WriteLine("Jump: vertical velocity " + player.m_body.linearVelocity.y + ", m_jumpForce after it " + player.m_jumpForce);
@@ -113,7 +113,7 @@ namespace WarriorGloryPlus.Example
             player.m_onGround = true;
             Host.Frame(player, 0.1f);
 
-            Console.WriteLine("-- skills (job 10)");
+            Console.WriteLine("-- skills");
             Skills skills = player.GetSkills();
             foreach (Skills.SkillType skill in new[] { (Skills.SkillType)FrostfireSkills.ScytheID, Skills.SkillType.Blocking, Skills.SkillType.Jump, Skills.SkillType.Swords })
             {
@@ -121,18 +121,18 @@ namespace WarriorGloryPlus.Example
                 Console.WriteLine(skill + " at 50: " + skills.GetSkillLevel(skill));
             }
 
-            Console.WriteLine("-- tooltip (job 11)");
+            Console.WriteLine("-- tooltip");
             Console.WriteLine(ItemDrop.ItemData.GetTooltip(player.m_chestItem, player.m_chestItem.m_quality));
             Console.WriteLine(ItemDrop.ItemData.GetTooltip(Host.Item("ArmorIronChest", 4, 28f, 2f), 4));
 
-            Console.WriteLine("-- scythe damage (job 12)");
+            Console.WriteLine("-- scythe damage");
             Console.WriteLine("GetDamage(4): " + Describe(scythe.GetDamage(4, 0f)));
             Console.WriteLine("GetDamage(3): " + Describe(scythe.GetDamage(3, 0f)));
         }
 
         private static void PrintVisuals(Player player)
         {
-            Console.WriteLine("-- scythe look (job 13)");
+            Console.WriteLine("-- scythe look");
             foreach (MeshRenderer renderer in player.GetComponentsInChildren<MeshRenderer>(true).Where(r => r.name == "Scythe"))
             {
                 foreach (Material material in renderer.sharedMaterials)
@@ -147,7 +147,7 @@ namespace WarriorGloryPlus.Example
                     : "overlay " + overlay.name + " with " + overlay.GetComponent<MeshRenderer>().sharedMaterial.name);
             }
 
-            Console.WriteLine("-- armour glow (job 14)");
+            Console.WriteLine("-- armour glow");
             for (int moment = 0; moment < 2; moment++)
             {
                 MaterialPropertyBlock block = new MaterialPropertyBlock();
@@ -176,7 +176,7 @@ namespace WarriorGloryPlus.Example
                     flame.GetComponent<ParticleSystemRenderer>().sharedMaterial.mainTexture.height);
             }
 
-            Console.WriteLine("-- spectral flames (job 15)");
+            Console.WriteLine("-- spectral flames");
             Transform[] made = player.GetComponentsInChildren<Transform>(true).Where(t => t.name.StartsWith("WGP_FrostfireV5_")).ToArray();
             Console.WriteLine(made.Length + " effects" + (made.Length == 0 ? "" : ", on " +
                 string.Join(", ", made.GroupBy(t => t.parent.name).Select(g => g.Key + " " + g.Count()))));

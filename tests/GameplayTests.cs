@@ -1,6 +1,6 @@
 /*
- * Jobs 4 to 12 as the game runs them: the host calls the game's method, the plug-in's patch
- * changes the result, and only while the local player wears all four pieces at quality 4.
+ * The gameplay patches as the game runs them: the host calls the game's method, the plug-in's
+ * patch changes the result, and only while the local player wears all four pieces at quality 4.
  */
 using System;
 using UnityEngine;

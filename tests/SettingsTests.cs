@@ -1,6 +1,6 @@
 /*
- * Jobs 1 to 3: the plug-in loads and patches the game, and the local player's first Update writes
- * the armour and scythe ability settings files, whose edited values are used.
+ * Loading and settings: the plug-in loads and patches the game, and the local player's first
+ * Update writes the armour and scythe ability settings files, whose edited values are used.
  */
 using System.IO;
 using System.Linq;

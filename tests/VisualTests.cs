@@ -1,6 +1,6 @@
 /*
- * Jobs 13 to 16: the scythe's look, the armour's glow and flames, and the inspectors' dumps, each
- * made while it applies and undone when it no longer does.
+ * The visuals and inspectors: the scythe's look, the armour's glow and flames, and the inspectors'
+ * dumps, each made while it applies and undone when it no longer does.
  */
 using System.Linq;
 using UnityEngine;
